@@ -20,6 +20,7 @@ using System.Reflection;
 using System.Globalization;
 using PdfDocument = PdfNET.PdfDocument;
 using PdfPage = PdfNET.PdfPage;
+using Language = Cuneiform.Cuneiform.Language;
 
 namespace Cuneiform
 {
@@ -1733,8 +1734,8 @@ namespace Cuneiform
                 sArgs.Status = processingImagesFrom + pageNumber.ToString();
                 FireStatus(sArgs);
                 PdfDictionary page = reader.GetPageN(pageNumber);
-                PdfDictionary resources = (PdfDictionary)PdfReader.GetPdfObjectRelease(page.Get(PdfName.RESOURCES));
-                PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObjectRelease(resources.Get(PdfName.XOBJECT));
+                PdfDictionary resources = (PdfDictionary)PdfReader.GetPdfObjectRelease(page.Get(PdfName.Resources));
+                PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObjectRelease(resources.Get(PdfName.Xobject));
                 if (xobj != null)
                 {
                     foreach (PdfName name in xobj.Keys)
@@ -1744,16 +1745,16 @@ namespace Cuneiform
                         {
                             PdfDictionary tg = (PdfDictionary)PdfReader.GetPdfObjectRelease(obj);
 
-                            PdfName subtype = (PdfName)PdfReader.GetPdfObjectRelease(tg.Get(PdfName.SUBTYPE));
-                            if (PdfName.IMAGE.Equals(subtype))
+                            PdfName subtype = (PdfName)PdfReader.GetPdfObjectRelease(tg.Get(PdfName.Subtype));
+                            if (PdfName.Image.Equals(subtype))
                             {
                                 // The indirect reference number is used to fetch the image stream
                                 // itself. GetStreamBytesRaw returns the still-encoded bytes, which
                                 // FreeImage decodes by their own format.
-                                int xrefIdx = int.Parse(((PRIndirectReference)obj).Number + "", CultureInfo.InvariantCulture);
+                                int xrefIdx = int.Parse(((PrIndirectReference)obj).Number + "", CultureInfo.InvariantCulture);
                                 PdfObject pdfObj = reader.GetPdfObjectRelease(xrefIdx);
                                 PdfStream str = ((PdfStream)(pdfObj));
-                                byte[] bytes = PdfReader.GetStreamBytesRaw((PRStream)str);
+                                byte[] bytes = PdfReader.GetStreamBytesRaw((PrStream)str);
                                 if (bytes != null)
                                 {
                                     using (MemoryStream input = new MemoryStream(bytes))
@@ -1766,8 +1767,8 @@ namespace Cuneiform
                                         // Derives the effective dpi from pixel count over drawn
                                         // size. For example, 1700 px drawn 612 pt wide gives 1700
                                         // * 72 / 612 = 200.
-                                        uint xdpi = (uint)(str.GetAsNumber(PdfName.WIDTH).FloatValue * 72 / dimensions.Width);
-                                        uint ydpi = (uint)(str.GetAsNumber(PdfName.HEIGHT).FloatValue * 72 / dimensions.Height);
+                                        uint xdpi = (uint)(str.GetAsNumber(PdfName.Width).FloatValue * 72 / dimensions.Width);
+                                        uint ydpi = (uint)(str.GetAsNumber(PdfName.Height).FloatValue * 72 / dimensions.Height);
                                         // Resolutions outside 10..4800 are treated as missing and
                                         // replaced by 72. The same rule is used for TIFF and
                                         // single images.
@@ -1825,8 +1826,8 @@ namespace Cuneiform
                 sArgs.Status = "Processing image from page " + pageNumber.ToString();
                 FireStatus(sArgs);
                 PdfDictionary page = reader.GetPageN(pageNumber);
-                PdfDictionary resources = (PdfDictionary)PdfReader.GetPdfObjectRelease(page.Get(PdfName.RESOURCES));
-                PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObjectRelease(resources.Get(PdfName.XOBJECT));
+                PdfDictionary resources = (PdfDictionary)PdfReader.GetPdfObjectRelease(page.Get(PdfName.Resources));
+                PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObjectRelease(resources.Get(PdfName.Xobject));
                 if (xobj != null)
                 {
                     foreach (PdfName name in xobj.Keys)
@@ -1836,13 +1837,13 @@ namespace Cuneiform
                         {
                             PdfDictionary tg = (PdfDictionary)PdfReader.GetPdfObjectRelease(obj);
 
-                            PdfName subtype = (PdfName)PdfReader.GetPdfObjectRelease(tg.Get(PdfName.SUBTYPE));
-                            if (PdfName.IMAGE.Equals(subtype))
+                            PdfName subtype = (PdfName)PdfReader.GetPdfObjectRelease(tg.Get(PdfName.Subtype));
+                            if (PdfName.Image.Equals(subtype))
                             {
-                                int xrefIdx = int.Parse(((PRIndirectReference)obj).Number + "", CultureInfo.InvariantCulture);
+                                int xrefIdx = int.Parse(((PrIndirectReference)obj).Number + "", CultureInfo.InvariantCulture);
                                 PdfObject pdfObj = reader.GetPdfObjectRelease(xrefIdx);
                                 PdfStream str = ((PdfStream)(pdfObj));
-                                byte[] bytes = PdfReader.GetStreamBytesRaw((PRStream)str);
+                                byte[] bytes = PdfReader.GetStreamBytesRaw((PrStream)str);
                                 if (bytes != null)
                                 {
                                     using (MemoryStream input = new MemoryStream(bytes))
@@ -1852,8 +1853,8 @@ namespace Cuneiform
                                         input.Position = 0;
                                         img = FreeImage.ConvertColorDepth(img, FREE_IMAGE_COLOR_DEPTH.FICD_01_BPP, true);
                                         Size dimensions = GetImageDimensions(reader, pageNumber, name + "");
-                                        uint xdpi = (uint)(str.GetAsNumber(PdfName.WIDTH).FloatValue * 72 / dimensions.Width);
-                                        uint ydpi = (uint)(str.GetAsNumber(PdfName.HEIGHT).FloatValue * 72 / dimensions.Height);
+                                        uint xdpi = (uint)(str.GetAsNumber(PdfName.Width).FloatValue * 72 / dimensions.Width);
+                                        uint ydpi = (uint)(str.GetAsNumber(PdfName.Height).FloatValue * 72 / dimensions.Height);
                                         FreeImage.SetResolutionX(img, (uint)xdpi);
                                         FreeImage.SetResolutionY(img, (uint)ydpi);
                                         CunPage cunPage = null;
@@ -1962,14 +1963,14 @@ switch (contentObjectType)
 // Type 10 is an indirect reference. It is resolved and processed again recursively.
 case 10:
 {
-PRIndirectReference refi = (PRIndirectReference)contentObject;
+PrIndirectReference refi = (PrIndirectReference)contentObject;
 PdfObject directObject = PdfReader.GetPdfObjectRelease(refi);
 bytes = GetContentBytesFromContentObject(directObject);
 break;
 }
 // Type 7 is a stream. GetStreamBytes returns the decoded (decompressed) content.
 case 7:
-PRStream stream = (PRStream)PdfReader.GetPdfObjectRelease(
+PrStream stream = (PrStream)PdfReader.GetPdfObjectRelease(
 (PdfObject)contentObject);
 bytes = PdfReader.GetStreamBytes(stream);
 break;
@@ -1978,7 +1979,7 @@ break;
 case 5:
 MemoryStream allBytes = new MemoryStream();
 PdfArray array = (PdfArray)contentObject;
-ListIterator iterator = array.GetListIterator();
+ListIterator<PdfObject> iterator = array.GetListIterator();
 while (iterator.HasNext())
 {
 PdfObject element = (PdfObject)iterator.Next();
@@ -1997,7 +1998,7 @@ return bytes;
 internal static byte[] GetContentBytesForPage(PdfReader reader, int pageNum)
 {
 PdfDictionary page = reader.GetPageN(pageNum);
-PdfObject contentObject = page.Get(PdfName.CONTENTS);
+PdfObject contentObject = page.Get(PdfName.Contents);
 // A page with no /Contents yields an empty array, not an exception.
 if (contentObject == null)
 return new byte[] { };
