@@ -762,7 +762,7 @@ namespace Cuneiform
                                 FireStatus(sArgs);
                                 pArgs.Progress = progress;
                                 FireProgress(pArgs);
-                                pages = ExtractImagesFromPDF(imgPath, path, lang, doc, outputFolder, statusProcessingImagesString);
+                                pages = ExtractImagesFromPDF(imgPath, path, lang, ref doc, outputFolder, statusProcessingImagesString);
                                 if (sArgs.Cancel || pArgs.Cancel)
                                 {
                                     doc.Dispose();
@@ -1722,7 +1722,7 @@ namespace Cuneiform
         /// page to doc. It also writes all recognised pages as one XML file. The returned flags
         /// array is allocated but never set here.
         /// </summary>
-        public bool[] ExtractImagesFromPDF(string sourcePdf, string outputPath, Language lang, PdfDocument doc, string directory, string processingImagesFrom)
+        public bool[] ExtractImagesFromPDF(string sourcePdf, string outputPath, Language lang, ref PdfDocument doc, string directory, string processingImagesFrom)
         {
             StatusHandlerEventArgs sArgs = new StatusHandlerEventArgs();
             PdfReader reader = new PdfReader(sourcePdf);

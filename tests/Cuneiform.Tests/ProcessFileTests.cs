@@ -63,5 +63,43 @@ namespace Cuneiform.Tests
             using (Bitmap bmp = Images.Text(PixelFormat.Format24bppRgb, "Hello"))
                 Assert.Equal("Not available without license.", new CuneiformHelper().ProcessRectangle(bmp, Cuneiform.Language.English));
         }
+
+        /// <summary>
+        /// A PDF whose two pages are JPEG images of text at 300 dpi, made with img2pdf.
+        /// </summary>
+        private static string TwoPagePdf(string folder)
+        {
+            string first = Save(folder, "one.jpg", ImageFormat.Jpeg, "First page");
+            string second = Save(folder, "two.jpg", ImageFormat.Jpeg, "Second page");
+            string pdf = Path.Combine(folder, "scan.pdf");
+            Tools.Run("img2pdf", "--imgsize 4inx0.8333in -o \"" + pdf + "\" \"" + first + "\" \"" + second + "\"");
+            return pdf;
+        }
+
+        [Fact]
+        public void APdfGetsTheRecognisedWordsUnderItsPages()
+        {
+            string folder = Tools.NewFolder();
+            string pdf = TwoPagePdf(folder);
+            string output = Tools.NewFolder();
+            Helper(output, CuneiformHelper.OutputType.Pdf).ProcessFile(pdf);
+
+            string result = Path.Combine(output, "scanocr out - word coordinates - with overlay.pdf");
+            Assert.Equal("First page", Tools.PdfText(result, 1).Trim());
+            Assert.Equal("Second page", Tools.PdfText(result, 2).Trim());
+            Assert.Matches(@"Pages: +2\n", Tools.PdfInfo(result));
+            Assert.Contains("License", File.ReadAllText(Path.Combine(output, "scan.xml")));
+        }
+
+        [Fact]
+        public void APdfToTxtWritesAPageBlockForEachPage()
+        {
+            string folder = Tools.NewFolder();
+            string pdf = TwoPagePdf(folder);
+            Helper(folder, CuneiformHelper.OutputType.Txt).ProcessFile(pdf);
+
+            Assert.Equal(new[] { "page 1", "Not available without license!", "endpage 1", "page 2", "Not available without license!", "endpage 2" },
+                File.ReadAllLines(Path.Combine(folder, "scan.txt")));
+        }
     }
 }
