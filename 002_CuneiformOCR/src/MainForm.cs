@@ -143,13 +143,13 @@ namespace CuneiformOCR
                     // e.g. C:\out and D:\scan\page1.tif give C:\out\page1, then .pdf or .txt. The
                     // viewer is opened only for multipage output and only if that file exists.
                     string outputFile = Path.Combine(textBoxDestinationDirectory.Text, Path.GetFileNameWithoutExtension(textBoxFilePath.Text));
-                    if (cun.OutputFormat == CuneiformHelper.OutputType.SearchablePDF
-                        || cun.OutputFormat == CuneiformHelper.OutputType.SearchablePDFA)
+                    if (cun.OutputFormat == CuneiformHelper.OutputType.Pdf
+                        || cun.OutputFormat == CuneiformHelper.OutputType.PdfA)
                     {
                         if (File.Exists(outputFile + ".pdf"))
                             Process.Start(outputFile + ".pdf");
                     }
-                    else if (cun.OutputFormat == CuneiformHelper.OutputType.TEXT
+                    else if (cun.OutputFormat == CuneiformHelper.OutputType.Txt
                         && File.Exists(outputFile + ".txt"))
                     {
                         Process.Start(outputFile + ".txt");
@@ -459,12 +459,12 @@ namespace CuneiformOCR
                 // PDF/A takes precedence over plain PDF. TXT becomes the main output only when PDF
                 // is off; otherwise it is produced as an extra file.
                 if (checkBoxPdfA.Checked)
-                    cun.OutputFormat = CuneiformHelper.OutputType.SearchablePDFA;
+                    cun.OutputFormat = CuneiformHelper.OutputType.PdfA;
                 else if (checkBoxPdf.Checked)
-                    cun.OutputFormat = CuneiformHelper.OutputType.SearchablePDF;
+                    cun.OutputFormat = CuneiformHelper.OutputType.Pdf;
                 if (checkBoxMakeTxt.Checked)
                     if (!checkBoxPdf.Checked)
-                        cun.OutputFormat = CuneiformHelper.OutputType.TEXT;
+                        cun.OutputFormat = CuneiformHelper.OutputType.Txt;
                     else
                         cun.MakeTxt = true;
                 if (checkBoxMakeXml.Checked)
@@ -478,19 +478,19 @@ namespace CuneiformOCR
                 {
                     if (comboBoxImageOutput.Text.Equals("TIFF - GR4"))
                     {
-                        cun.ImageOutputFormat = CuneiformHelper.CustomOutputFormat.TIFF;
-                        cun.CustomImageCompression = CuneiformHelper.CustomCompression.CCITT_GR4;
+                        cun.ImageOutputFormat = CuneiformHelper.CustomOutputFormat.Tiff;
+                        cun.CustomImageCompression = CuneiformHelper.CustomCompression.TIFF_CCITTFAX4;
                         cun.CustomDepth = 8;
                     }
                     else if (comboBoxImageOutput.Text.Equals("TIFF - LZW"))
                     {
-                        cun.ImageOutputFormat = CuneiformHelper.CustomOutputFormat.TIFF;
-                        cun.CustomImageCompression = CuneiformHelper.CustomCompression.LZW;
+                        cun.ImageOutputFormat = CuneiformHelper.CustomOutputFormat.Tiff;
+                        cun.CustomImageCompression = CuneiformHelper.CustomCompression.TIFF_LZW;
                         cun.CustomDepth = 24;
                     }
                     else if (comboBoxImageOutput.Text.Equals("JPEG"))
                     {
-                        cun.ImageOutputFormat = CuneiformHelper.CustomOutputFormat.JPEG;
+                        cun.ImageOutputFormat = CuneiformHelper.CustomOutputFormat.Jpeg;
                         cun.CustomDepth = 24;
                     }
                 }
