@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -28,24 +29,44 @@ namespace Cuneiform.Tests
             Application.DoEvents();
         }
 
+        private static BlockingCollection<Action> work;
+
+        /// <summary>
+        /// Runs the test on the one UI thread that all window tests share, as the program has one:
+        /// Mono posts the worker's completion to the thread that made the first window.
+        /// </summary>
         internal static void Run(Action test)
         {
-            Exception error = null;
-            Thread thread = new Thread(() =>
+            if (work == null)
             {
-                try
+                work = new BlockingCollection<Action>();
+                Thread thread = new Thread(() =>
                 {
                     SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                    test();
-                }
-                catch (Exception e)
+                    foreach (Action action in work.GetConsumingEnumerable())
+                        action();
+                });
+                thread.IsBackground = true;
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+            }
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
                 {
-                    error = e;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                    try
+                    {
+                        test();
+                    }
+                    catch (Exception e)
+                    {
+                        error = e;
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
@@ -89,7 +110,7 @@ namespace Cuneiform.Tests
             Assert.True(ocr.Enabled);
             ocr.PerformClick();
             BackgroundWorker worker = Get<BackgroundWorker>("bw");
-            DateTime end = DateTime.Now.AddMinutes(2);
+            DateTime end = DateTime.Now.AddMinutes(1);
             while ((worker.IsBusy || !ocr.Enabled) && DateTime.Now < end)
             {
                 ProcessingPane pane = Get<ProcessingPane>("pp");
