@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -80,6 +81,31 @@ namespace Cuneiform.Tests
             // Recognition starts the engine again after an unload.
             using (Bitmap bmp = Images.Text(PixelFormat.Format24bppRgb, "again"))
                 Assert.Equal("again", Text(Read(bmp, Cuneiform.Language.English)));
+        }
+
+        private static void FreeTheEngine()
+        {
+            AppDomain.CurrentDomain.SetData("before", Cuneiform.IsCuneiformAvailable());
+            Cuneiform.Done();
+            AppDomain.CurrentDomain.SetData("after", Cuneiform.IsCuneiformAvailable());
+        }
+
+        [Fact]
+        public void DoneFreesTheEngine()
+        {
+            // No engine call may follow Done, so it runs in a domain of its own; the library
+            // stays loaded for this one.
+            AppDomain domain = AppDomain.CreateDomain("done", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(FreeTheEngine);
+                Assert.Equal(true, domain.GetData("before"));
+                Assert.Equal(false, domain.GetData("after"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
     }
 }

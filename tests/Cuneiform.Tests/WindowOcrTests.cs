@@ -190,5 +190,20 @@ namespace Cuneiform.Tests
             Ocr(image, folder, w => settings(w, 10));
             Assert.True(new FileInfo(pdf).Length < fine);
         }
+
+        [Fact]
+        public void TheImageFormatChosenIsThePageImageOfThePdf()
+        {
+            string folder = Tools.NewFolder();
+            string bilevel = Images.Tiff(Path.Combine(folder, "bw.tif"), true, 300, Images.Text(PixelFormat.Format24bppRgb, "Page one"));
+            Ocr(bilevel, folder, w => Assert.Equal("TIFF - GR4", w.Get<ComboBox>("comboBoxImageOutput").Text));
+            Assert.Matches(@"1 +0 image +1200 +250 +gray +1 +1 +ccitt", Tools.Run("pdfimages", "-list \"" + Path.Combine(folder, "bw.pdf") + "\""));
+            Assert.Equal("Page one", Tools.PdfText(Path.Combine(folder, "bw.pdf")).Trim());
+
+            string colour = Scan(folder, "Page one");
+            Ocr(colour, folder, w => w.Get<ComboBox>("comboBoxImageOutput").Text = "TIFF - LZW");
+            Assert.Matches(@"1 +0 image +1200 +250 +rgb +3 +8 +image", Tools.Run("pdfimages", "-list \"" + Path.Combine(folder, "scan.pdf") + "\""));
+            Assert.Equal("Page one", Tools.PdfText(Path.Combine(folder, "scan.pdf")).Trim());
+        }
     }
 }
