@@ -43,14 +43,12 @@ namespace FreeImageAPI
         FIF_UNKNOWN = -1,
         FIF_BMP = 0,
         FIF_JPEG = 2,
-        FIF_PNG = 13,
         FIF_TIFF = 18
     }
 
     [Flags]
     public enum FREE_IMAGE_SAVE_FLAGS
     {
-        DEFAULT = 0,
         BMP_SAVE_RLE = 1,
         TIFF_NONE = 0x0800,
         TIFF_CCITTFAX4 = 0x2000,
@@ -59,11 +57,7 @@ namespace FreeImageAPI
 
     public enum FREE_IMAGE_FILTER
     {
-        FILTER_BOX = 0,
         FILTER_BICUBIC = 1,
-        FILTER_BILINEAR = 2,
-        FILTER_BSPLINE = 3,
-        FILTER_CATMULLROM = 4,
         FILTER_LANCZOS3 = 5
     }
 

@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using CuneiformOCR;
 using Xunit;
 
 namespace Cuneiform.Tests
@@ -19,7 +20,7 @@ namespace Cuneiform.Tests
                 pages.Select(p => p == "" ? Images.Text(PixelFormat.Format24bppRgb) : Images.Text(PixelFormat.Format24bppRgb, p)).ToArray());
         }
 
-        private static void Ocr(string image, string destination, Action<Window> settings, Action<ProcessingPaneWatch> whileRunning = null)
+        private static void Ocr(string image, string destination, Action<Window> settings, Action<ProcessingPane> whileRunning = null)
         {
             Window.Run(() =>
             {
@@ -28,15 +29,9 @@ namespace Cuneiform.Tests
                     window.Choose(image);
                     window.PickFolder(destination);
                     settings(window);
-                    window.Process(pane => { if (whileRunning != null) whileRunning(new ProcessingPaneWatch(pane)); });
+                    window.Process(whileRunning);
                 }
             });
-        }
-
-        internal class ProcessingPaneWatch
-        {
-            internal CuneiformOCR.ProcessingPane Pane;
-            internal ProcessingPaneWatch(CuneiformOCR.ProcessingPane pane) { Pane = pane; }
         }
 
         [Fact]
@@ -48,10 +43,10 @@ namespace Cuneiform.Tests
                 bmp.Save(image, ImageFormat.Png);
             List<string> statuses = new List<string>();
             int progress = 0;
-            Ocr(image, folder, w => { }, watch =>
+            Ocr(image, folder, w => { }, pane =>
             {
-                statuses.Add(watch.Pane.labelProcessing.Text);
-                progress = Math.Max(progress, watch.Pane.progressBarProcessing.Value);
+                statuses.Add(pane.labelProcessing.Text);
+                progress = Math.Max(progress, pane.progressBarProcessing.Value);
             });
             Assert.Contains("Processing file letter", statuses);
             Assert.Equal(100, progress);
@@ -145,10 +140,10 @@ namespace Cuneiform.Tests
                                 button.PerformClick();
                 };
                 answer.Start();
-            }, watch =>
+            }, pane =>
             {
                 if (!cancelled)
-                    watch.Pane.Controls.OfType<Button>().Single().PerformClick();
+                    pane.Controls.OfType<Button>().Single().PerformClick();
                 cancelled = true;
             });
             answer.Dispose();
@@ -162,7 +157,7 @@ namespace Cuneiform.Tests
             string folder = Tools.NewFolder();
             string image = Scan(folder, "Page one");
             bool paneSeen = false;
-            Ocr(image, folder, w => w.Check("checkBoxEnableSilentProcessing", true), watch => paneSeen = true);
+            Ocr(image, folder, w => w.Check("checkBoxEnableSilentProcessing", true), pane => paneSeen = true);
             Assert.False(paneSeen);
             Assert.Equal("Page one", Tools.PdfText(Path.Combine(folder, "scan.pdf")).Trim());
         }
