@@ -83,6 +83,10 @@ namespace FreeImageAPI
         private static extern IntPtr OpenMemory(IntPtr data, uint size);
         [DllImport(Lib, EntryPoint = "FreeImage_CloseMemory")]
         private static extern void CloseMemory(IntPtr stream);
+        [DllImport(Lib, EntryPoint = "FreeImage_WriteMemory")]
+        private static extern uint WriteMemory(byte[] buffer, uint size, uint count, IntPtr stream);
+        [DllImport(Lib, EntryPoint = "FreeImage_SeekMemory")]
+        private static extern bool SeekMemory(IntPtr stream, int offset, int origin);
         [DllImport(Lib, EntryPoint = "FreeImage_GetFileTypeFromMemory")]
         private static extern FREE_IMAGE_FORMAT GetFileTypeFromMemory(IntPtr stream, int size);
         [DllImport(Lib, EntryPoint = "FreeImage_LoadFromMemory")]
@@ -166,20 +170,12 @@ namespace FreeImageAPI
             MemoryStream copy = new MemoryStream();
             stream.CopyTo(copy);
             byte[] bytes = copy.ToArray();
-            IntPtr buffer = Marshal.AllocHGlobal(bytes.Length);
-            Marshal.Copy(bytes, 0, buffer, bytes.Length);
             // OpenMemory with no buffer makes a memory stream that owns its data; WriteMemory fills it.
             IntPtr memory = OpenMemory(IntPtr.Zero, 0);
-            WriteMemory(buffer, 1, (uint)bytes.Length, memory);
+            WriteMemory(bytes, 1, (uint)bytes.Length, memory);
             SeekMemory(memory, 0, 0);
-            Marshal.FreeHGlobal(buffer);
             return memory;
         }
-
-        [DllImport(Lib, EntryPoint = "FreeImage_WriteMemory")]
-        private static extern uint WriteMemory(IntPtr buffer, uint size, uint count, IntPtr stream);
-        [DllImport(Lib, EntryPoint = "FreeImage_SeekMemory")]
-        private static extern bool SeekMemory(IntPtr stream, int offset, int origin);
 
         /// <summary>
         /// Loads a file, the format taken from its content, else from its name. A file that cannot

@@ -95,9 +95,9 @@ namespace Cuneiform.Tests
             typeof(MainForm).GetMethod("UpdateControls", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, null);
         }
 
-        internal bool Check(string name, bool value)
+        internal void Check(string name, bool value)
         {
-            return Get<CheckBox>(name).Checked = value;
+            Get<CheckBox>(name).Checked = value;
         }
 
         /// <summary>
