@@ -786,6 +786,7 @@ namespace Cuneiform
                                     else
                                         outFileName = outputFolder + @"\" + Path.GetFileNameWithoutExtension(imgPath) + "ocr out - word coordinates - with overlay.pdf";
                                     PdfStamper stamper = new PdfStamper(pdfIn, new FileStream(outFileName, FileMode.Create));
+                                    PdfReader textIn = new PdfReader(outputFolder + @"\ocr out - word coordinates - with overlay1.pdf");
                                     for (int i = 1; i <= pCount; i++)
                                     {
                                         if (sArgs.Cancel || pArgs.Cancel)
@@ -793,6 +794,7 @@ namespace Cuneiform
                                             doc.Dispose();
                                             pdfIn.Close();
                                             stamper.Close();
+                                            textIn.Close();
                                             return null;
                                         }
                                         sArgs.Status = statusProcessingPagesFromString + i + statusOfString + Path.GetFileName(imgPath);
@@ -800,7 +802,7 @@ namespace Cuneiform
                                         pArgs.Progress = progress;
                                         FireProgress(pArgs);
                                         PdfImportedPage page = stamper.GetImportedPage(pdfIn, i);
-                                        PdfImportedPage page2 = stamper.GetImportedPage(new PdfReader(outputFolder + @"\ocr out - word coordinates - with overlay1.pdf"), i);
+                                        PdfImportedPage page2 = stamper.GetImportedPage(textIn, i);
                                         PdfContentByte underContent = stamper.GetUnderContent(i);
                                         // A narrower text page is centred horizontally on the
                                         // source page. For example, 595 pt on 612 pt is shifted by
@@ -820,6 +822,7 @@ namespace Cuneiform
                                     }
                                     stamper.Close();
                                     pdfIn.Close();
+                                    textIn.Close();
                                 }
 
 
@@ -875,7 +878,8 @@ namespace Cuneiform
                                                     if (canceled == false)
                                                     {
                                                         canceled = true;
-                                                        CancelEvent(this, null);
+                                                        if (CancelEvent != null)
+                                                            CancelEvent(this, null);
                                                     }
                                                     else
                                                     {
@@ -954,7 +958,7 @@ namespace Cuneiform
                                                     if (bpp >= 8)
                                                         FreeImage.AdjustContrast(temp, 100);
                                                     Cuneiform.ReadDIB(temp, lang, false, out cunPage);
-                                                    temp.SetNull();
+                                                    FreeImage.UnloadEx(ref temp);
                                                     // A page counts as blank when no paragraphs are
                                                     // recognised. Blank pages are flagged false only
                                                     // when RemoveBlank is set.
@@ -1029,9 +1033,13 @@ namespace Cuneiform
                                                         FreeImage.Save(FREE_IMAGE_FORMAT.FIF_TIFF, curFile, fileNameTif, FREE_IMAGE_SAVE_FLAGS.TIFF_NONE);
                                                         break;
                                                 }
+                                                if (!curFile.Equals(savedFile))
+                                                    FreeImage.Unload(curFile);
                                                 if (ocr)
                                                 {
-                                                    FreeImage.ConvertColorDepth(lockPage, FREE_IMAGE_COLOR_DEPTH.FICD_01_BPP, false);
+                                                    FIBITMAP bilevel = FreeImage.ConvertColorDepth(lockPage, FREE_IMAGE_COLOR_DEPTH.FICD_01_BPP, false);
+                                                    if (!bilevel.Equals(lockPage))
+                                                        FreeImage.Unload(bilevel);
                                                     // PDF page number equals the count of non-blank
                                                     // pages up to this one. Removed blank pages
                                                     // therefore leave no gaps.
@@ -1094,6 +1102,7 @@ namespace Cuneiform
                                                 }
                                                 else
                                                 {
+                                                    pages[(pageIndex - 1)] = true;
                                                     int pageNum = CountNonBlank(pages, pageIndex);
                                                     XmlToPdf(fileNameTif, ref doc, pageNum, xdpi, ydpi, FreeImage.GetWidth(lockPage), FreeImage.GetHeight(lockPage));
                                                 }
@@ -1174,7 +1183,8 @@ namespace Cuneiform
                                             if (canceled == false)
                                             {
                                                 canceled = true;
-                                                CancelEvent(this, null);
+                                                if (CancelEvent != null)
+                                                    CancelEvent(this, null);
                                             }
                                             else
                                             {
@@ -1214,6 +1224,7 @@ namespace Cuneiform
                                             FreeImage.SetResolutionY(dib, ydpi);
                                             FreeImage.AdjustContrast(dib, 100);
                                             Cuneiform.ReadDIB(dib, lang, false, out cunPage);
+                                            FreeImage.Unload(dib);
                                             pps.Add(cunPage);
                                             progress = 50;
                                             if (progress > initialProgress)
@@ -1275,6 +1286,7 @@ namespace Cuneiform
                                         else
                                         {
                                             XmlToPdf(fileNameJpeg, ref doc, 1, xdpi, ydpi, FreeImage.GetWidth(dib), FreeImage.GetHeight(dib));
+                                            FreeImage.Unload(dib);
                                             if (outputType == OutputType.PdfA)
                                             {
                                                 doc.Save(Path.GetTempPath() + Path.GetFileName(imgPath) + ".pdf");
@@ -1318,7 +1330,12 @@ namespace Cuneiform
                                     FireStatus(sArgs);
                                     pArgs.Progress = progress;
                                     FireProgress(pArgs);
+                                    // A PDF always writes one text file, even when MultiPage is off.
+                                    if (tw == null)
+                                        tw = new StreamWriter(fileName, false);
                                     ExtractImagesFromPDF(imgPath, path, lang, ref tw, outputFolder, pages);
+                                    if (!multi)
+                                        tw.Close();
                                 }
                                 else
                                 {
@@ -1336,7 +1353,8 @@ namespace Cuneiform
                                                 if (canceled == false)
                                                 {
                                                     canceled = true;
-                                                    CancelEvent(this, null);
+                                                    if (CancelEvent != null)
+                                                        CancelEvent(this, null);
                                                 }
                                                 else
                                                 {
@@ -1415,6 +1433,8 @@ namespace Cuneiform
                                                     t.Close();
                                                 }
                                             }
+                                            if (!temp.Equals(lockPage))
+                                                FreeImage.Unload(temp);
                                             temp.SetNull();
                                             FreeImage.UnlockPage(dib, lockPage, false);
                                             progress = (int)((float)pageIndex / (float)pageCount * 100);
@@ -1459,7 +1479,9 @@ namespace Cuneiform
                                             newWidth = (int)((long)FreeImage.GetWidth(dib) * dpi / xdpi);
                                             newHeight = (int)((long)FreeImage.GetHeight(dib) * dpi / ydpi);
 
+                                            FIBITMAP original = dib;
                                             dib = FreeImage.Rescale(dib, newWidth, newHeight, imageResamplingQuality);
+                                            FreeImage.Unload(original);
                                         }
                                         string fileNameJpeg = Path.GetTempPath() + @"Cuneiform\" + Path.GetFileNameWithoutExtension(imgPath) + "jpgq" + ".jpg";
                                         FIBITMAP img = FreeImage.LoadEx(imgPath);
@@ -1470,6 +1492,7 @@ namespace Cuneiform
                                         FreeImage.SetResolutionY(dib, ydpi);
                                         FreeImage.AdjustContrast(dib, 100);
                                         Cuneiform.ReadDIB(dib, lang, false, out cunPage);
+                                        FreeImage.Unload(dib);
 
                                         if (cunPage != null)
                                         {
@@ -1780,6 +1803,7 @@ namespace Cuneiform
                                         FreeImage.SetResolutionY(img, (uint)ydpi);
                                         CunPage cunPage = null;
                                         Cuneiform.ReadDIB(img, lang, false, out cunPage);
+                                        FreeImage.Unload(img);
                                         if (cunPage != null)
                                         {
                                             pps.Add(cunPage);
@@ -1795,6 +1819,16 @@ namespace Cuneiform
                             }
                         }
                     }
+                }
+                // A page without an image gets an empty text page of its own size, so that text
+                // page N stays under source page N when ProcessFile stamps them.
+                if (doc == null || doc.PageCount < pageNumber - offset)
+                {
+                    iTextSharp.text.Rectangle box = reader.GetPageSize(pageNumber);
+                    if (doc == null)
+                        doc = PdfDocument.Create(box.Width * 25.4f / 72f, box.Height * 25.4f / 72f);
+                    else
+                        doc.NewPage(box.Width * 25.4f / 72f, box.Height * 25.4f / 72f);
                 }
                 // The PDF path reserves 0–80 % of progress for recognition. ProcessFile uses the
                 // remaining 80–100 % while stamping the pages.
@@ -1859,6 +1893,7 @@ namespace Cuneiform
                                         FreeImage.SetResolutionY(img, (uint)ydpi);
                                         CunPage cunPage = null;
                                         Cuneiform.ReadDIB(img, lang, false, out cunPage);
+                                        FreeImage.Unload(img);
                                         if (cunPage != null)
                                         {
                                             XmlToTxtWord(cunPage, ref tw, pageNumber - offset);
@@ -1891,8 +1926,8 @@ namespace Cuneiform
             Size result = new Size();
 
             byte[] contentBytes = ContentByteUtils.GetContentBytesForPage(pdf, pageNumber);
-            // The content stream is decoded as ASCII and split on '\n'. Operators that sit on the
-            // same line as the image name are therefore seen as a single line.
+            // The content stream is decoded as ASCII and split on '\n'. On the line of the image
+            // name, only the text before the name is read.
             String firstTestageContentString = Encoding.ASCII.GetString(contentBytes);
             string[] splitTestageContentString = firstTestageContentString.Split('\n');
             string[] line = null;
@@ -1901,21 +1936,23 @@ namespace Cuneiform
             {
                 if (splitTestageContentString[i].Contains(name))
                 {
-                    // Scans content lines 1 to i-1, skipping line 0. Each line is split on spaces,
-                    // and its first six non-empty tokens are taken as the six numbers of a
-                    // transform matrix.
-                    for (int j = 1; j < i; j++)
+                    // Scans content lines 0 to i. A line whose operator is cm is split on spaces,
+                    // and its first six numbers are taken as the six numbers of a transform
+                    // matrix; other lines are skipped.
+                    for (int j = 0; j <= i; j++)
                     {
-                        line = splitTestageContentString[j].Split(' ');
+                        string content = j < i ? splitTestageContentString[j] : splitTestageContentString[j].Substring(0, splitTestageContentString[j].IndexOf(name));
+                        if (!content.Trim().EndsWith("cm"))
+                            continue;
+                        line = content.Split(' ');
                         float[] numbers = new float[6];
                         for (int m = 0, index = 0; index < line.Length && m < 6; index++)
                         {
-                            if (!line[index].Equals(""))
+                            float number;
+                            // PDF numbers always use a decimal point, whatever the culture.
+                            if (float.TryParse(line[index], NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                             {
-                                // Parses with the current culture, so a culture whose decimal
-                                // separator is a comma reads PDF numbers such as "0.5"
-                                // differently.
-                                numbers[m] = float.Parse(line[index], CultureInfo.CurrentCulture);
+                                numbers[m] = number;
                                 m++;
                             }
                         }
@@ -1930,12 +1967,13 @@ namespace Cuneiform
                             // running matrix. Only trans[0] (horizontal scale) and trans[3]
                             // (vertical scale) are read afterwards, as the image's drawn size in
                             // points.
-                            trans[0] = trans[0] * numbers[0] + trans[1] * numbers[2];
-                            trans[1] = trans[0] * numbers[1] + trans[1] * numbers[3];
-                            trans[2] = trans[2] * numbers[0] + trans[3] * numbers[2];
-                            trans[3] = trans[2] * numbers[1] + trans[3] * numbers[3];
-                            trans[4] = trans[4] * numbers[0] + trans[5] * numbers[2] + numbers[4];
-                            trans[5] = trans[4] * numbers[1] + trans[5] * numbers[3] + numbers[5];
+                            trans = new float[] {
+                                trans[0] * numbers[0] + trans[1] * numbers[2],
+                                trans[0] * numbers[1] + trans[1] * numbers[3],
+                                trans[2] * numbers[0] + trans[3] * numbers[2],
+                                trans[2] * numbers[1] + trans[3] * numbers[3],
+                                trans[4] * numbers[0] + trans[5] * numbers[2] + numbers[4],
+                                trans[4] * numbers[1] + trans[5] * numbers[3] + numbers[5] };
                         }
                     }
                     break;
@@ -1943,6 +1981,9 @@ namespace Cuneiform
             }
             // Width and height in points that the image is drawn at on the page. For example, a
             // 2480 px wide image drawn 595 pt wide gives the caller 2480 * 72 / 595 = 300 dpi.
+            // Without a transform before it, the image is drawn on the unit square of 1 point.
+            if (trans == null)
+                trans = new float[] { 1, 0, 0, 1, 0, 0 };
             result.Width = (int)trans[0];
             result.Height = (int)trans[3];
             return result;

@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Cuneiform.Tests
 {
@@ -27,6 +30,16 @@ namespace Cuneiform.Tests
         {
             string pages = page > 0 ? "-f " + page + " -l " + page + " " : "";
             return Run("pdftotext", "-enc UTF-8 " + pages + "\"" + pdf + "\" -");
+        }
+
+        /// <summary>
+        /// Left and top edge, in points, of each box of the word on the page, from pdftotext -bbox.
+        /// </summary>
+        internal static double[][] WordBoxes(string pdf, int page, string word)
+        {
+            string boxes = Run("pdftotext", "-bbox -f " + page + " -l " + page + " \"" + pdf + "\" -");
+            return Regex.Matches(boxes, "xMin=\"([0-9.]+)\" yMin=\"([0-9.]+)\"[^>]*>" + word + "<").Cast<Match>()
+                .Select(m => new[] { double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) }).ToArray();
         }
 
         internal static string PdfInfo(string pdf)
