@@ -724,6 +724,7 @@ namespace Cuneiform
           numColours = 0;
           break;
         default:
+          bmp.UnlockBits(data);
           throw new NotSupportedException();
       }
 
@@ -1079,12 +1080,13 @@ namespace Cuneiform
     }
 
     /// <summary>
-    /// Returns -1 only when setting options, opening or closing throws. A failure inside
-    /// recognition is swallowed, so 0 can come back with cunPage still null.
+    /// Returns -1 when setting options, opening, recognition or closing throws; a failed
+    /// recognition leaves cunPage null.
     /// </summary>
     public static Int32 ReadDIB(Bitmap bitmap, Language language, bool useSeller, out CunPage cunPage)
     {
       cunPage = null;
+      Int32 result = 0;
       IntPtr pPicture = BitmapToDIB(bitmap);
       try
       {
@@ -1122,6 +1124,7 @@ namespace Cuneiform
         }
         catch (Exception)
         {
+          result = -1;
         }
 
         PUMA_XClose();
@@ -1136,12 +1139,13 @@ namespace Cuneiform
         Marshal.FreeHGlobal(pPicture);
       }
 
-      return 0;
+      return result;
     }
 
     public static Int32 ReadDIB(FreeImageAPI.FIBITMAP bitmap, Language language, bool useSeller, out CunPage cunPage)
     {
       cunPage = null;
+      Int32 result = 0;
       IntPtr pPicture = BitmapToDIB(bitmap);
       try
       {
@@ -1175,6 +1179,7 @@ namespace Cuneiform
         }
         catch (Exception)
         {
+          result = -1;
         }
 
         PUMA_XClose();
@@ -1188,7 +1193,7 @@ namespace Cuneiform
         Marshal.FreeHGlobal(pPicture);
       }
 
-      return 0;
+      return result;
     }
 
     /// <summary>
