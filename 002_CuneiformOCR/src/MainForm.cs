@@ -116,16 +116,16 @@ namespace CuneiformOCR
         }
 
         /// <summary>
-        /// Runs on the UI thread. The pane is closed under the same silent-processing test that
-        /// buttonOCR_Click used to create it. An exception thrown by ProcessFile arrives here as
-        /// e.Error.
+        /// Runs on the UI thread. The pane that buttonOCR_Click opened, if any, is closed. An
+        /// exception thrown by ProcessFile arrives here as e.Error.
         /// </summary>
         void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (!checkBoxEnableSilentProcessing.Checked)
+            if (pp != null)
             {
                 pp.Hide();
                 pp.Dispose();
+                pp = null;
             }
 
             Cursor = Cursors.Default;
@@ -456,9 +456,10 @@ namespace CuneiformOCR
 
                 cun.ProgressEvent += new CuneiformHelper.ProgressHandler(cun_progressEvent);
                 cun.StatusEvent += new CuneiformHelper.StatusHandler(cun_statusEvent);
-                // PDF/A takes precedence over plain PDF. TXT becomes the main output only when PDF
-                // is off; otherwise it is produced as an extra file.
-                if (checkBoxPdfA.Checked)
+                // PDF/A takes precedence over plain PDF, and counts only while PDF is checked. TXT
+                // becomes the main output only when PDF is off; otherwise it is produced as an
+                // extra file.
+                if (checkBoxPdf.Checked && checkBoxPdfA.Checked)
                     cun.OutputFormat = CuneiformHelper.OutputType.PdfA;
                 else if (checkBoxPdf.Checked)
                     cun.OutputFormat = CuneiformHelper.OutputType.Pdf;
@@ -526,6 +527,16 @@ namespace CuneiformOCR
             }
             catch (Exception exc)
             {
+                // The worker did not start, so its completion is not coming: the form is set
+                // back here.
+                if (pp != null)
+                {
+                    pp.Hide();
+                    pp.Dispose();
+                    pp = null;
+                }
+                Cursor = Cursors.Default;
+                buttonOCR.Enabled = true;
                 MessageBox.Show(exc.ToString());
             }
 

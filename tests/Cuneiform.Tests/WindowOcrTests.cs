@@ -101,6 +101,20 @@ namespace Cuneiform.Tests
         }
 
         [Fact]
+        public void XmlAloneMakesNoPdfAWhenThePdfABoxWasLeftChecked()
+        {
+            string folder = Tools.NewFolder();
+            string image = Scan(folder, "Page one");
+            Ocr(image, folder, w =>
+            {
+                w.Check("checkBoxPdfA", true);
+                w.Check("checkBoxPdf", false);
+            });
+            Assert.Contains("<License OCR=\"Not available without license!\" />", File.ReadAllText(Path.Combine(folder, "scan.xml")));
+            Assert.DoesNotContain("pdfaid", Tools.Run("pdfinfo", "-meta \"" + Path.Combine(folder, "scan.pdf") + "\""));
+        }
+
+        [Fact]
         public void TxtAloneAndXmlCarryTheLicenceMessage()
         {
             string folder = Tools.NewFolder();
