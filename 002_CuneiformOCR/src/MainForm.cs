@@ -527,17 +527,9 @@ namespace CuneiformOCR
             }
             catch (Exception exc)
             {
-                // The worker did not start, so its completion is not coming: the form is set
-                // back here.
-                if (pp != null)
-                {
-                    pp.Hide();
-                    pp.Dispose();
-                    pp = null;
-                }
-                Cursor = Cursors.Default;
-                buttonOCR.Enabled = true;
-                MessageBox.Show(exc.ToString());
+                // The worker did not start, so its completion is not coming: the run ends here
+                // as a failed run does, which sets the form back and shows the error.
+                bw_RunWorkerCompleted(bw, new RunWorkerCompletedEventArgs(null, exc, false));
             }
 
         }
