@@ -13,7 +13,7 @@ namespace Cuneiform
         private List<CunParagraph> paragraphs = new List<CunParagraph>();
         private CunFonts fonts = new CunFonts();
         private int angle;
-        private int turn;
+        private int rotation;
         /// <summary>
         /// Defaults to 200 by 200 when the internal constructor is used, for example by
         /// XmlSerializer.
@@ -61,22 +61,19 @@ namespace Cuneiform
             set { angle = value; }
         }
 
-        /// <summary>
-        /// Exposed as Rotation, but backed by the field named turn.
-        /// </summary>
         public int Rotation
         {
-            get { return turn; }
-            set { turn = value; }
+            get { return rotation; }
+            set { rotation = value; }
         }
 
-        public CunPage(Size resolution, Point pageLocation, Size pageSize, int angle, int turn)
+        public CunPage(Size resolution, Point pageLocation, Size pageSize, int angle, int rotation)
         {
             this.resolution = resolution;
             this.pageLocation = pageLocation;
             this.pageSize = pageSize;
             this.angle = angle;
-            this.turn = turn;
+            this.rotation = rotation;
         }
 
         public void Add(CunParagraph paragraph)

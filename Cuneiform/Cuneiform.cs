@@ -99,7 +99,7 @@ namespace Cuneiform
 
     [DescriptionAttribute("?CSTR_GetNextRaster@@YAPAUstrucCSTR_cell@@PAU1@K@Z")]
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    delegate Int32 CSTR_GetNextRasterDelegate(int start, int CSTR_f_all);
+    delegate Int32 CSTR_GetNextRasterDelegate(int start, int flags);
     private static CSTR_GetNextRasterDelegate CSTR_GetNextRaster = null;
 
     [DescriptionAttribute("?CSTR_GetLineAttr@@YAJJPAUstrucCSTR_attr@@@Z")]
@@ -119,7 +119,7 @@ namespace Cuneiform
 
     [DescriptionAttribute("?CSTR_GetLineHandle@@YAJJJ@Z")]
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    delegate Int32 CSTR_GetLineHandleDelegate(int num, int CSTR_LINVERS_MAINOUT);
+    delegate Int32 CSTR_GetLineHandleDelegate(int num, int version);
     private static CSTR_GetLineHandleDelegate CSTR_GetLineHandle = null;
 
     [DescriptionAttribute("?CSTR_GetMaxNumber@@YAJXZ")]
@@ -586,7 +586,7 @@ namespace Cuneiform
     /// </summary>
     static Cuneiform()
     {
-      System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+      AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
       Init();
     }
 
@@ -626,7 +626,7 @@ namespace Cuneiform
 
     private static void Init()
     {
-      string folder = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonProgramFiles);
+      string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
       folder = Path.Combine(folder, "GalviVel\\iOCR.NET\\" + PumaDll);
 
       hModule = LoadLibrary(folder);
@@ -636,17 +636,17 @@ namespace Cuneiform
         // its Description, and the field that receives it must be named like the type without
         // "Delegate", e.g. PUMA_InitDelegate fills PUMA_Init. Renaming either side breaks the
         // lookup.
-        foreach (MemberInfo finfo in typeof(Cuneiform).GetMembers(BindingFlags.NonPublic))
+        foreach (MemberInfo member in typeof(Cuneiform).GetMembers(BindingFlags.NonPublic))
         {
-          var atributes = finfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
-          if (atributes != null && atributes.Length > 0)
+          var attributes = member.GetCustomAttributes(typeof(DescriptionAttribute), false);
+          if (attributes != null && attributes.Length > 0)
           {
-            var name = (atributes[0] as DescriptionAttribute).Description;
-            var handle = typeof(Cuneiform).GetField(finfo.Name.Replace("Delegate", ""), BindingFlags.Static | BindingFlags.NonPublic);
+            var name = (attributes[0] as DescriptionAttribute).Description;
+            var field = typeof(Cuneiform).GetField(member.Name.Replace("Delegate", ""), BindingFlags.Static | BindingFlags.NonPublic);
             var pFunc = GetProcAddress(hModule, name);
-            var func = Marshal.GetDelegateForFunctionPointer(pFunc, handle.FieldType);
+            var func = Marshal.GetDelegateForFunctionPointer(pFunc, field.FieldType);
 
-            handle.SetValue(null, func);
+            field.SetValue(null, func);
           }
         }
 
@@ -780,7 +780,7 @@ namespace Cuneiform
                         new RGBQUAD { rgbBlue = 255, rgbGreen = 255, rgbRed = 255, rgbReserved = 0 },
                         new RGBQUAD { rgbBlue = 0, rgbGreen = 0, rgbRed = 0, rgbReserved = 0 }
                     };
-        };
+        }
 
         Marshal.StructureToPtr(rgb[0], ptr, false);
         ptr = Offset(ptr, Marshal.SizeOf(typeof(RGBQUAD)));
@@ -923,7 +923,7 @@ namespace Cuneiform
                 Int32 fontIndex = 0;
                 var uni = new UniVersions();
                 uni.Alt = new UniAlt[16];
-                string fontName = System.Drawing.SystemFonts.DefaultFont.Name;
+                string fontName = SystemFonts.DefaultFont.Name;
                 // When no alternatives come back, the default system font name stays in place and
                 // fontIndex stays 0, which points at the first font in the list.
                 if (CSTR_GetCollectionUni(hCSTR_RASTEROUT_Cur, ref uni))
@@ -1083,33 +1083,32 @@ namespace Cuneiform
     /// Returns -1 when setting options, opening, recognition or closing throws; a failed
     /// recognition leaves cunPage null.
     /// </summary>
-    public static Int32 ReadDIB(Bitmap bitmap, Language language, bool useSeller, out CunPage cunPage)
+    public static Int32 ReadDIB(Bitmap bitmap, Language language, bool useSpeller, out CunPage cunPage)
     {
       cunPage = null;
       Int32 result = 0;
       IntPtr pPicture = BitmapToDIB(bitmap);
       try
       {
-        UInt32 uLang = (UInt32)language;
+        UInt32 value = (UInt32)language;
 
-        // All options are set before XOpen, so they apply to this page. uLang is reused as the
-        // value for every option, and each group of calls takes the value assigned just above it.
-        PUMA_SetImportData(PumaData.Word32_Language, ref uLang);
-        uLang = (UInt32)(useSeller ? 1 : 0);
-        PUMA_SetImportData(PumaData.Bool32_Speller, ref uLang);
-        uLang = (UInt32)0;
-        PUMA_SetImportData(PumaData.Bool32_OneColumn, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Fax100, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_DotMatrix, ref uLang);
-        PUMA_SetImportData(PumaData.Word32_Format, ref uLang);
-        uLang = (UInt32)1;
-        PUMA_SetImportData(PumaData.Word32_Pictures, ref uLang);
-        PUMA_SetImportData(PumaData.Word32_Tables, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Bold, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Italic, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Size, ref uLang);
-        uLang = 1;
-        PUMA_SetImportData(PumaData.Bool32_AutoRotate, ref uLang);
+        // All options are set before XOpen, so they apply to this page. value is reused for every
+        // option, and each group of calls takes the value assigned just above it.
+        PUMA_SetImportData(PumaData.Word32_Language, ref value);
+        value = (UInt32)(useSpeller ? 1 : 0);
+        PUMA_SetImportData(PumaData.Bool32_Speller, ref value);
+        value = 0;
+        PUMA_SetImportData(PumaData.Bool32_OneColumn, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Fax100, ref value);
+        PUMA_SetImportData(PumaData.Bool32_DotMatrix, ref value);
+        PUMA_SetImportData(PumaData.Word32_Format, ref value);
+        value = 1;
+        PUMA_SetImportData(PumaData.Word32_Pictures, ref value);
+        PUMA_SetImportData(PumaData.Word32_Tables, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Bold, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Italic, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Size, ref value);
+        PUMA_SetImportData(PumaData.Bool32_AutoRotate, ref value);
 
         PUMA_XOpen(pPicture, null);
         // The inner catch ensures XClose still runs after a failed recognition, so the engine is
@@ -1142,31 +1141,31 @@ namespace Cuneiform
       return result;
     }
 
-    public static Int32 ReadDIB(FreeImageAPI.FIBITMAP bitmap, Language language, bool useSeller, out CunPage cunPage)
+    public static Int32 ReadDIB(FreeImageAPI.FIBITMAP bitmap, Language language, bool useSpeller, out CunPage cunPage)
     {
       cunPage = null;
       Int32 result = 0;
       IntPtr pPicture = BitmapToDIB(bitmap);
       try
       {
-        UInt32 uLang = (UInt32)language;
+        UInt32 value = (UInt32)language;
 
-        PUMA_SetImportData(PumaData.Word32_Language, ref uLang);
-        uLang = (UInt32)(useSeller ? 1 : 0);
-        PUMA_SetImportData(PumaData.Bool32_Speller, ref uLang);
-        uLang = (UInt32)0;
-        PUMA_SetImportData(PumaData.Bool32_OneColumn, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Fax100, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_DotMatrix, ref uLang);
-        PUMA_SetImportData(PumaData.Word32_Format, ref uLang);
-        uLang = (UInt32)1;
-        PUMA_SetImportData(PumaData.Word32_Pictures, ref uLang);
-        PUMA_SetImportData(PumaData.Word32_Tables, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Bold, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Italic, ref uLang);
-        PUMA_SetImportData(PumaData.Bool32_Size, ref uLang);
+        PUMA_SetImportData(PumaData.Word32_Language, ref value);
+        value = (UInt32)(useSpeller ? 1 : 0);
+        PUMA_SetImportData(PumaData.Bool32_Speller, ref value);
+        value = 0;
+        PUMA_SetImportData(PumaData.Bool32_OneColumn, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Fax100, ref value);
+        PUMA_SetImportData(PumaData.Bool32_DotMatrix, ref value);
+        PUMA_SetImportData(PumaData.Word32_Format, ref value);
+        value = 1;
+        PUMA_SetImportData(PumaData.Word32_Pictures, ref value);
+        PUMA_SetImportData(PumaData.Word32_Tables, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Bold, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Italic, ref value);
+        PUMA_SetImportData(PumaData.Bool32_Size, ref value);
         // AutoRotate is turned on here by the value 1 still held from the previous group.
-        PUMA_SetImportData(PumaData.Bool32_AutoRotate, ref uLang);
+        PUMA_SetImportData(PumaData.Bool32_AutoRotate, ref value);
 
         PUMA_XOpen(pPicture, null);
         try
