@@ -401,8 +401,6 @@ namespace Cuneiform
             float top = 0;
             float right = 0;
             float fontHeight = 0;
-            float dpiX = xdpi;
-            float dpiY = ydpi;
             bool bold = false;
             bool italic = false;
             bool underline = false;
@@ -412,9 +410,9 @@ namespace Cuneiform
             // A null doc starts a new document whose first page is this one. Otherwise a page is
             // appended, and pageNum must match its 1-based index.
             if (doc == null)
-                doc = PdfDocument.Create(cunPage.PageSize.Width / dpiX * 25.4f, cunPage.PageSize.Height / dpiY * 25.4f);
+                doc = PdfDocument.Create(cunPage.PageSize.Width / xdpi * 25.4f, cunPage.PageSize.Height / ydpi * 25.4f);
             else
-                doc.NewPage(cunPage.PageSize.Width / dpiX * 25.4f, cunPage.PageSize.Height / dpiY * 25.4f);
+                doc.NewPage(cunPage.PageSize.Width / xdpi * 25.4f, cunPage.PageSize.Height / ydpi * 25.4f);
             page = doc.GetPage(pageNum);
 
             for (int p = 0; p < cunPage.Paragraphs.Length; p++)
@@ -444,9 +442,9 @@ namespace Cuneiform
                         Font drawFont = null;
                         try
                         {
-                            // Charset 204 is used when lang is 3; every other language uses 1.
+                            // Charset 204 is used for Russian; every other language uses 1.
                             byte charSet = 1;
-                            if (lang == 3)
+                            if (lang == (uint)Language.Russian)
                                 charSet = 204;
                             // Only one style is applied, in the order bold, italic, underline.
                             // Bold italic text is therefore rendered as bold.
@@ -463,7 +461,7 @@ namespace Cuneiform
                             // the word box height. The extra 1.14 divisor shrinks it further. For
                             // example, a 40 px ink height for a 32 px box gives 40 / (1.25 * 1.14)
                             // ≈ 28 px.
-                            float boxHeight = GetBoundingBoxHeight(text, drawFont, dpiX, dpiY);
+                            float boxHeight = GetBoundingBoxHeight(text, drawFont, xdpi, ydpi);
                             float scale = 1;
                             if (bottom != top)
                                 scale = boxHeight / (bottom - top);
@@ -473,7 +471,7 @@ namespace Cuneiform
                             Size textSize = default(Size);
                             using (Bitmap bmp = new Bitmap(1, 1))
                             {
-                                bmp.SetResolution(dpiX, dpiY);
+                                bmp.SetResolution(xdpi, ydpi);
                                 using (Graphics graphics = Graphics.FromImage(bmp))
                                     textSize = TextRenderer.MeasureText(graphics, text, drawFont, default(Size), TextFormatFlags.NoPadding);
                             }
@@ -500,7 +498,7 @@ namespace Cuneiform
                                     drawFont = new Font(family, fontHeight, style, GraphicsUnit.Pixel, charSet);
                                     using (Bitmap bmp = new Bitmap(1, 1))
                                     {
-                                        bmp.SetResolution(dpiX, dpiY);
+                                        bmp.SetResolution(xdpi, ydpi);
                                         using (Graphics graphics = Graphics.FromImage(bmp))
                                             textSize = TextRenderer.MeasureText(graphics, text, drawFont, default(Size), TextFormatFlags.NoPadding);
                                     }
@@ -516,7 +514,7 @@ namespace Cuneiform
                                     drawFont = new Font(family, fontHeight, style, GraphicsUnit.Pixel, charSet);
                                     using (Bitmap bmp = new Bitmap(1, 1))
                                     {
-                                        bmp.SetResolution(dpiX, dpiY);
+                                        bmp.SetResolution(xdpi, ydpi);
                                         using (Graphics graphics = Graphics.FromImage(bmp))
                                             textSize = TextRenderer.MeasureText(graphics, text, drawFont, default(Size), TextFormatFlags.NoPadding);
                                     }
@@ -525,17 +523,17 @@ namespace Cuneiform
                                 } while (textWidth < boxWidth);
                             }
 
-                            boxHeight = GetBoundingBoxHeight(text, drawFont, dpiX, dpiY);
+                            boxHeight = GetBoundingBoxHeight(text, drawFont, xdpi, ydpi);
                             TextOptions options = new TextOptions();
                             options.FontName = fontName;
                             // Pixel height is converted to points (px * 72 / dpi) and positions to
                             // millimetres (px * 25.4 / dpi). For example, 50 px at 300 dpi is 12
                             // pt, and x = 600 px is 50.8 mm.
-                            options.FontSize = fontHeight * 72f / dpiX;
-                            options.X = left * 25.4f / dpiX;
+                            options.FontSize = fontHeight * 72f / xdpi;
+                            options.X = left * 25.4f / xdpi;
                             // The baseline is placed at the top of the box plus the ink height,
                             // minus the font descent.
-                            options.Y = (top + boxHeight) * 25.4f / dpiY - options.GetDescentMM(text);
+                            options.Y = (top + boxHeight) * 25.4f / ydpi - options.GetDescentMM(text);
                             options.UseWinansiEncoding = false;
                             if (bold)
                                 options.Bold = true;
@@ -566,11 +564,11 @@ namespace Cuneiform
         /// An unknown font name falls back to Arial, because the FontFamily constructor throws for
         /// missing fonts.
         /// </summary>
-        private FontFamily GetFontFamily(string fontNum)
+        private FontFamily GetFontFamily(string fontName)
         {
             try
             {
-                return new FontFamily(fontNum);
+                return new FontFamily(fontName);
             }
             catch
             {
@@ -590,11 +588,11 @@ namespace Cuneiform
                 {
                     // FitPage is set only when the document is created. Later pages inherit the
                     // viewer preference.
-                    doc = PdfDocument.Create((float)width * 25.4f / (float)dpix, (float)height * 25.4f / (float)dpiy);
+                    doc = PdfDocument.Create(width * 25.4f / dpix, height * 25.4f / dpiy);
                     doc.ViewerPreferences.FitMode = PageFitMode.FitPage;
                 }
                 else
-                    doc.NewPage((float)width * 25.4f / (float)dpix, (float)height * 25.4f / (float)dpiy);
+                    doc.NewPage(width * 25.4f / dpix, height * 25.4f / dpiy);
 
                 OverlayOptions overlay = new OverlayOptions();
                 overlay.PositionMode = PositionMode.Stretch;
@@ -655,10 +653,8 @@ namespace Cuneiform
         public bool[] ProcessFile(String imgPath)
         {
             Timeout.Start();
-            StatusHandlerEventArgs sArgs;
-            ProgressHandlerEventArgs pArgs;
-            sArgs = new StatusHandlerEventArgs();
-            pArgs = new ProgressHandlerEventArgs();
+            StatusHandlerEventArgs sArgs = new StatusHandlerEventArgs();
+            ProgressHandlerEventArgs pArgs = new ProgressHandlerEventArgs();
             bool canceled = false;
             String imageName = "";
             // An empty DestinationDirectory falls back to the input's folder. The field keeps that
@@ -756,8 +752,7 @@ namespace Cuneiform
                             if (extension.ToLower().Contains("pdf"))
 
                             { //OCR pdf
-                                string path = "";
-                                path = @"c:\";
+                                string path = @"c:\";
                                 sArgs.Status = statusProcessingImagesString + Path.GetFileName(imgPath);
                                 FireStatus(sArgs);
                                 pArgs.Progress = progress;
@@ -812,7 +807,7 @@ namespace Cuneiform
                                         else
                                             offset = 0;
                                         underContent.AddTemplate(page2, offset, 0);
-                                        progress = 80 + (int)((float)i / (float)pCount * 20);
+                                        progress = 80 + (int)((float)i / pCount * 20);
                                         if (progress > initialProgress)
                                         {
                                             pArgs.Progress = progress;
@@ -1115,7 +1110,7 @@ namespace Cuneiform
                                             }
                                             // Progress is reported only when it rises, so
                                             // listeners never see it go backwards within a file.
-                                            progress = (int)((float)pageIndex / (float)pageCount * 100);
+                                            progress = (int)((float)pageIndex / pageCount * 100);
                                             if (progress > initialProgress)
                                             {
                                                 pArgs.Progress = progress;
@@ -1206,8 +1201,7 @@ namespace Cuneiform
                                         FIBITMAP img = FreeImage.LoadEx(imgPath);
                                         FreeImage.Save(FREE_IMAGE_FORMAT.FIF_JPEG, img, fileNameJpeg, (FREE_IMAGE_SAVE_FLAGS)quality);
                                         FreeImage.Unload(img);
-                                        FIBITMAP dib = default(FIBITMAP);
-                                        dib = FreeImage.LoadEx(imgPath);
+                                        FIBITMAP dib = FreeImage.LoadEx(imgPath);
                                         uint xdpi = FreeImage.GetResolutionX(dib);
                                         uint ydpi = FreeImage.GetResolutionY(dib);
                                         if (xdpi < 10 || xdpi > 4800)
@@ -1324,8 +1318,7 @@ namespace Cuneiform
                                 // ExtractImagesFromPDF.
                                 if (extension.ToLower().Contains("pdf"))
                                 {
-                                    string path = "";
-                                    path = @"c:\";
+                                    string path = @"c:\";
                                     sArgs.Status = statusProcessingImagesString + Path.GetFileName(imgPath) + "...";
                                     FireStatus(sArgs);
                                     pArgs.Progress = progress;
@@ -1341,8 +1334,7 @@ namespace Cuneiform
                                 {
                                     if (Path.GetExtension(imgPath).ToLower().Contains("tif"))
                                     {
-                                        FIMULTIBITMAP dib = default(FIMULTIBITMAP);
-                                        dib = FreeImage.OpenMultiBitmapEx(imgPath);
+                                        FIMULTIBITMAP dib = FreeImage.OpenMultiBitmapEx(imgPath);
                                         int pageCount = FreeImage.GetPageCount(dib);
                                         FIBITMAP lockPage = default(FIBITMAP);
                                         pages = new bool[pageCount];
@@ -1437,7 +1429,7 @@ namespace Cuneiform
                                                 FreeImage.Unload(temp);
                                             temp.SetNull();
                                             FreeImage.UnlockPage(dib, lockPage, false);
-                                            progress = (int)((float)pageIndex / (float)pageCount * 100);
+                                            progress = (int)((float)pageIndex / pageCount * 100);
                                             if (progress > initialProgress)
                                             {
                                                 pArgs.Progress = progress;
@@ -1463,8 +1455,7 @@ namespace Cuneiform
                                         // MultiPage is off.
                                         if (tw == null)
                                             tw = new StreamWriter(Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(imgPath) + ".txt"), false);
-                                        FIBITMAP dib = default(FIBITMAP);
-                                        dib = FreeImage.LoadEx(imgPath);
+                                        FIBITMAP dib = FreeImage.LoadEx(imgPath);
                                         uint xdpi = FreeImage.GetResolutionX(dib);
                                         uint ydpi = FreeImage.GetResolutionY(dib);
                                         if (xdpi < 10 || xdpi > 4800)
@@ -1774,9 +1765,9 @@ namespace Cuneiform
                                 // The indirect reference number is used to fetch the image stream
                                 // itself. GetStreamBytesRaw returns the still-encoded bytes, which
                                 // FreeImage decodes by their own format.
-                                int xrefIdx = int.Parse(((PrIndirectReference)obj).Number + "", CultureInfo.InvariantCulture);
+                                int xrefIdx = ((PrIndirectReference)obj).Number;
                                 PdfObject pdfObj = reader.GetPdfObjectRelease(xrefIdx);
-                                PdfStream str = ((PdfStream)(pdfObj));
+                                PdfStream str = (PdfStream)pdfObj;
                                 byte[] bytes = PdfReader.GetStreamBytesRaw((PrStream)str);
                                 if (bytes != null)
                                 {
@@ -1799,8 +1790,8 @@ namespace Cuneiform
                                             xdpi = 72;
                                         if (ydpi < 10 || ydpi > 4800)
                                             ydpi = 72;
-                                        FreeImage.SetResolutionX(img, (uint)xdpi);
-                                        FreeImage.SetResolutionY(img, (uint)ydpi);
+                                        FreeImage.SetResolutionX(img, xdpi);
+                                        FreeImage.SetResolutionY(img, ydpi);
                                         CunPage cunPage = null;
                                         Cuneiform.ReadDIB(img, lang, false, out cunPage);
                                         FreeImage.Unload(img);
@@ -1832,7 +1823,7 @@ namespace Cuneiform
                 }
                 // The PDF path reserves 0–80 % of progress for recognition. ProcessFile uses the
                 // remaining 80–100 % while stamping the pages.
-                progress = (int)((float)pageNumber / (float)reader.NumberOfPages * 80);
+                progress = (int)((float)pageNumber / reader.NumberOfPages * 80);
                 if (progress > initialProgress)
                 {
                     initialProgress = progress;
@@ -1874,9 +1865,9 @@ namespace Cuneiform
                             PdfName subtype = (PdfName)PdfReader.GetPdfObjectRelease(tg.Get(PdfName.Subtype));
                             if (PdfName.Image.Equals(subtype))
                             {
-                                int xrefIdx = int.Parse(((PrIndirectReference)obj).Number + "", CultureInfo.InvariantCulture);
+                                int xrefIdx = ((PrIndirectReference)obj).Number;
                                 PdfObject pdfObj = reader.GetPdfObjectRelease(xrefIdx);
-                                PdfStream str = ((PdfStream)(pdfObj));
+                                PdfStream str = (PdfStream)pdfObj;
                                 byte[] bytes = PdfReader.GetStreamBytesRaw((PrStream)str);
                                 if (bytes != null)
                                 {
@@ -1889,8 +1880,8 @@ namespace Cuneiform
                                         Size dimensions = GetImageDimensions(reader, pageNumber, name + "");
                                         uint xdpi = (uint)(str.GetAsNumber(PdfName.Width).FloatValue * 72 / dimensions.Width);
                                         uint ydpi = (uint)(str.GetAsNumber(PdfName.Height).FloatValue * 72 / dimensions.Height);
-                                        FreeImage.SetResolutionX(img, (uint)xdpi);
-                                        FreeImage.SetResolutionY(img, (uint)ydpi);
+                                        FreeImage.SetResolutionX(img, xdpi);
+                                        FreeImage.SetResolutionY(img, ydpi);
                                         CunPage cunPage = null;
                                         Cuneiform.ReadDIB(img, lang, false, out cunPage);
                                         FreeImage.Unload(img);
@@ -1910,7 +1901,7 @@ namespace Cuneiform
                         }
                     }
                 }
-                progress = (int)((float)pageNumber / (float)reader.NumberOfPages * 80);
+                progress = (int)((float)pageNumber / reader.NumberOfPages * 80);
                 if (progress > initialProgress)
                 {
                     initialProgress = progress;
@@ -1928,20 +1919,20 @@ namespace Cuneiform
             byte[] contentBytes = ContentByteUtils.GetContentBytesForPage(pdf, pageNumber);
             // The content stream is decoded as ASCII and split on '\n'. On the line of the image
             // name, only the text before the name is read.
-            String firstTestageContentString = Encoding.ASCII.GetString(contentBytes);
-            string[] splitTestageContentString = firstTestageContentString.Split('\n');
+            String pageContent = Encoding.ASCII.GetString(contentBytes);
+            string[] contentLines = pageContent.Split('\n');
             string[] line = null;
             float[] trans = null;
-            for (int i = 0; i < splitTestageContentString.Length; i++)
+            for (int i = 0; i < contentLines.Length; i++)
             {
-                if (splitTestageContentString[i].Contains(name))
+                if (contentLines[i].Contains(name))
                 {
                     // Scans content lines 0 to i. A line whose operator is cm is split on spaces,
                     // and its first six numbers are taken as the six numbers of a transform
                     // matrix; other lines are skipped.
                     for (int j = 0; j <= i; j++)
                     {
-                        string content = j < i ? splitTestageContentString[j] : splitTestageContentString[j].Substring(0, splitTestageContentString[j].IndexOf(name));
+                        string content = j < i ? contentLines[j] : contentLines[j].Substring(0, contentLines[j].IndexOf(name));
                         if (!content.Trim().EndsWith("cm"))
                             continue;
                         line = content.Split(' ');
@@ -1958,7 +1949,6 @@ namespace Cuneiform
                         }
                         if (trans == null)
                         {
-                            trans = new float[6];
                             trans = numbers;
                         }
                         else
@@ -1998,32 +1988,31 @@ namespace Cuneiform
 internal static byte[] GetContentBytesFromContentObject(PdfObject contentObject)
 {
 byte[] bytes;
-int contentObjectType = contentObject.Type;
-switch (contentObjectType)
+switch (contentObject.Type)
 {
-// Type 10 is an indirect reference. It is resolved and processed again recursively.
-case 10:
+// An indirect reference is resolved and processed again recursively.
+case PdfObject.INDIRECT:
 {
 PrIndirectReference refi = (PrIndirectReference)contentObject;
 PdfObject directObject = PdfReader.GetPdfObjectRelease(refi);
 bytes = GetContentBytesFromContentObject(directObject);
 break;
 }
-// Type 7 is a stream. GetStreamBytes returns the decoded (decompressed) content.
-case 7:
+// A stream: GetStreamBytes returns the decoded (decompressed) content.
+case PdfObject.STREAM:
 PrStream stream = (PrStream)PdfReader.GetPdfObjectRelease(
-(PdfObject)contentObject);
+contentObject);
 bytes = PdfReader.GetStreamBytes(stream);
 break;
-// Type 5 is an array of streams. Their bytes are concatenated in array order, forming one logical
-// content stream.
-case 5:
+// An array of streams: their bytes are concatenated in array order, forming one logical content
+// stream.
+case PdfObject.ARRAY:
 MemoryStream allBytes = new MemoryStream();
 PdfArray array = (PdfArray)contentObject;
 ListIterator<PdfObject> iterator = array.GetListIterator();
 while (iterator.HasNext())
 {
-PdfObject element = (PdfObject)iterator.Next();
+PdfObject element = iterator.Next();
 byte[] elementBytes = GetContentBytesFromContentObject(element);
 allBytes.Write(elementBytes, 0, elementBytes.Length);
 }
