@@ -715,7 +715,7 @@ namespace CuneiformOCR
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "iOCR.NET";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.MainForm_Load);
             ((System.ComponentModel.ISupportInitialize)(this.outputTypeBindingSource)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.languageBindingSource)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.customOutputFormatBindingSource)).EndInit();

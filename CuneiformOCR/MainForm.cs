@@ -173,7 +173,7 @@ namespace CuneiformOCR
             Finished();
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\GalviVel\\iOCR Sample"))
             {
@@ -420,13 +420,12 @@ namespace CuneiformOCR
         /// </summary>
         private string ReplaceVariables(string input)
         {
-            string temp = input;
-            temp = input.Replace("%WSNAME%", Environment.MachineName);
+            string temp = input.Replace("%WSNAME%", Environment.MachineName);
             temp = temp.Replace("%NTUSER%", Environment.UserName);
             temp = temp.Replace("%DATE%", DateTime.Now.ToString("yyyy.MM.dd", CultureInfo.InstalledUICulture));
             temp = temp.Replace("%TIME%", DateTime.Now.ToString("HHmmss", CultureInfo.InstalledUICulture));
             temp = temp.Replace("%FILENAME%", 
-                System.IO.Path.GetFileNameWithoutExtension(textBoxFilePath.Text));
+                Path.GetFileNameWithoutExtension(textBoxFilePath.Text));
             return temp;   
         }
 
@@ -583,7 +582,7 @@ namespace CuneiformOCR
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Booleans are written as strings and indexes and coordinates as integers, matching
-            // the parses and casts in Form1_Load and the constructor.
+            // the parses and casts in MainForm_Load and the constructor.
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\GalviVel\\iOCR Sample"))
             {
                 key.SetValue("filePath", textBoxFilePath.Text);
