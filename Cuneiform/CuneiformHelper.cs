@@ -229,12 +229,11 @@ namespace Cuneiform
             StringFormat format = new StringFormat(StringFormat.GenericDefault);
             RectangleF rect = new RectangleF(0, 0, 1000, 1000);
             CharacterRange[] ranges = { new CharacterRange(0, text.Length) };
-            Region[] regions = new Region[1];
 
             format.SetMeasurableCharacterRanges(ranges);
             format.FormatFlags = StringFormatFlags.MeasureTrailingSpaces;
 
-            regions = graphics.MeasureCharacterRanges(text, font, rect, format);
+            Region[] regions = graphics.MeasureCharacterRanges(text, font, rect, format);
             rect = regions[0].GetBounds(graphics);
 
             return (int)rect.Right;
@@ -2133,18 +2132,9 @@ return bytes;
         /// </summary>
         private static ImageCodecInfo GetEncoderInfo(String mimeType)
         {
-            /// <summary>
-            /// used to set the parameter of saving images
-            /// </summary>
-            /// <param name="mimeType"></param>
-            /// <returns></returns>
-            int j;
+            ImageCodecInfo[] encoders = ImageCodecInfo.GetImageEncoders();
 
-            ImageCodecInfo[] encoders;
-
-            encoders = ImageCodecInfo.GetImageEncoders();
-
-            for (j = 0; j < encoders.Length; ++j)
+            for (int j = 0; j < encoders.Length; ++j)
             {
                 if (encoders[j].MimeType == mimeType)
                     return encoders[j];
